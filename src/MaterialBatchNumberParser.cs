@@ -55,15 +55,15 @@ namespace TelmeRix.MaterialBatchNumber
             ProcessHtmlLineBreaks(htmlDoc);
 
             Internals.MaterialBatchNumberJob job = null;
-            var now = DateTime.MinValue;
-            String str = null;
+            var printingTime = DateTime.MinValue;
+            String text = null;
             IReadOnlyList<IMaterialBatchNumberTank> tanks = null;
 
             // A start line closes the previous job; later lines fill the current one, and a
             // repeated line overwrites the earlier value.
             foreach (HtmlNode node in htmlDoc.DocumentNode.ChildNodes)
             {
-                if (IsPrintingStartNode(node, ref now))
+                if (IsPrintingStartNode(node, ref printingTime))
                 {
                     if (job != null)
                     {
@@ -72,22 +72,22 @@ namespace TelmeRix.MaterialBatchNumber
 
                     job = new Internals.MaterialBatchNumberJob()
                     {
-                        PrintingStart = now,
+                        PrintingStart = printingTime,
                     };
                 }
                 else if (job != null)
                 {
-                    if (IsPrintingEndNode(node, ref now))
+                    if (IsPrintingEndNode(node, ref printingTime))
                     {
-                        job.PrintingEnd = now;
+                        job.PrintingEnd = printingTime;
                     }
-                    else if (IsTrayIdNode(node, ref str))
+                    else if (IsTrayIdNode(node, ref text))
                     {
-                        job.TrayId = str;
+                        job.TrayId = text;
                     }
-                    else if (IsPrintingModeNode(node, ref str))
+                    else if (IsPrintingModeNode(node, ref text))
                     {
-                        job.PrintingMode = str;
+                        job.PrintingMode = text;
                     }
                     else if (IsMaterialsTableNode(node, ref tanks))
                     {
