@@ -200,10 +200,9 @@ namespace TelmeRix.MaterialBatchNumber
 
             for (int i = 0; i < headers.Length; ++i)
             {
-                var tankName = headers[i].InnerText.Trim();
                 var tank = new Internals.MaterialBatchNumberTank()
                 {
-                    Name = tankName,
+                    Name = headers[i].InnerText.Trim(),
                 };
                 // Splitting on both '\r' and '\n' and dropping blank lines handles the "\r\n"
                 // inserted for br and any plain newlines.
@@ -236,13 +235,11 @@ namespace TelmeRix.MaterialBatchNumber
                     continue;
                 }
 
-                var batch = new Internals.MaterialBatchNumberBatch()
+                batches.Add(new Internals.MaterialBatchNumberBatch()
                 {
                     MtlNumber = m.Groups["mtl"]?.Value ?? "",
                     TagId = m.Groups["tagId"]?.Value ?? "",
-                };
-
-                batches.Add(batch);
+                });
             }
 
             tank.Batches = batches.AsReadOnly();
